@@ -32,6 +32,20 @@ namespace IXSALIA.Journal.RGBW200SW.Tests
     }
 
     [Fact]
+    public async Task ListsTheDevicesPortButNotThePortOfAnotherProduct()
+    {
+      using (var otherProduct = new RGBW200Device(0xE02C))
+      {
+        var ports = RGBW200ConnectionUtils.GetComPorts().ToList();
+
+        Assert.Contains(device.PortName, ports);
+        Assert.DoesNotContain(otherProduct.PortName, ports);
+      }
+      rgbw200.Connect(device.PortName);
+      Assert.Equal(device.FirmwareVersion, await rgbw200.ReadFirmwareVersionAsync());
+    }
+
+    [Fact]
     public async Task ConnectAndDisconnectReportTheStateAndAPortCanBeOpenedAgain()
     {
       var states = new List<bool>();

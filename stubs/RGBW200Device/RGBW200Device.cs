@@ -2,10 +2,12 @@
 // It is no part of the product. It opens a pseudo-terminal, whose /dev/pts/N path RGBW200.Connect
 // opens like a USB serial port, and answers the device protocol (as the driver reads it) on the
 // master side from its own memory: the data sets its caller records, a firmware version and the
-// frames its bootloader received.
+// frames its bootloader received. While it runs, it publishes its port as a Win32_PnPEntity with a
+// USB Plug and Play ID (VID_18EF, PID_E02B unless told otherwise) for the WMI stand-in in stubs/.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -30,10 +32,11 @@ namespace IXSALIA.Journal.RGBW200SW.Stubs
     private readonly int master;
     private readonly int slave;
     private readonly Thread worker;
+    private readonly string wmiEntry;
     private volatile bool running = true;
     private DateTime? lastFrameTime;
 
-    public RGBW200Device()
+    public RGBW200Device(ushort productId = 0xE02B)
     {
       master = posix_openpt(O_RDWR | O_NOCTTY);
       if (master < 0 || grantpt(master) != 0 || unlockpt(master) != 0)
@@ -47,6 +50,16 @@ namespace IXSALIA.Journal.RGBW200SW.Stubs
       cfmakeraw(attributes);
       tcsetattr(master, 0, attributes);
       slave = open(PortName, O_RDWR | O_NOCTTY);
+
+      var wmiFolder = Path.Combine(Path.GetTempPath(), "wmi-stand-in", "Win32_PnPEntity");
+      Directory.CreateDirectory(wmiFolder);
+      wmiEntry = Path.Combine(wmiFolder, Guid.NewGuid() + ".txt");
+      File.WriteAllLines(wmiEntry, new[]
+      {
+        "Name=RGBW200 stand-in (" + PortName + ")",
+        string.Format(CultureInfo.InvariantCulture, @"DeviceID=USB\VID_18EF&PID_{0:X4}\{1}", productId, master),
+        "ClassGuid={4d36e978-e325-11ce-bfc1-08002be10318}"
+      });
 
       worker = new Thread(Run) { IsBackground = true, Name = "RGBW200 stand-in" };
       worker.Start();
@@ -82,6 +95,7 @@ namespace IXSALIA.Journal.RGBW200SW.Stubs
     {
       running = false;
       worker.Join();
+      File.Delete(wmiEntry);
       close(slave);
       close(master);
     }
