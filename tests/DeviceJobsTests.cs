@@ -143,6 +143,7 @@ namespace IXSALIA.Journal.RGBW200SW.Tests
     {
       device.RecordDataSet(Start, 60, 3, new Measurement(120, 80, 40, 200, 5600, 312.5), null);
       device.RecordDataSet(Start, 0, 0, Line(1), Line(2));
+      device.RecordDataSet(Start, 60, 3, null, Line(1));
       rgbw200.Connect(device.PortName);
       var zipFile = new FileInfo(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".zip"));
       var culture = CultureInfo.CurrentCulture;
@@ -153,10 +154,12 @@ namespace IXSALIA.Journal.RGBW200SW.Tests
 
         using (var zip = ZipFile.OpenRead(zipFile.FullName))
         {
-          Assert.Equal(new[] { "Datensatz #1.csv", "Datensatz #2.csv" }, zip.Entries.Select(x => x.FullName));
+          Assert.Equal(new[] { "Datensatz #1.csv", "Datensatz #2.csv", "Datensatz #3.csv" }, zip.Entries.Select(x => x.FullName));
           var header = "Zeitstempel;R;G;B;W;Farbtemperatur (K); Beleuchtungsstärke (lux);;Intervallzeit (s);Integrationszeit des Sensors (ms)\n";
           Assert.Equal(header + "05.03.2024 14:30:15;120;80;40;200;5600;312,5;;60;320\n05.03.2024 14:31:15;\n", Content(zip.Entries[0]));
           Assert.Equal(header + "05.03.2024 14:30:15;1;2;3;4;5000;1,5;;0;40\n-;2;3;4;5;5000;2,5\n", Content(zip.Entries[1]));
+          // A first row with a sensor error keeps the interval and integration time in their columns.
+          Assert.Equal(header + "05.03.2024 14:30:15;;;;;;;;60;320\n05.03.2024 14:31:15;1;2;3;4;5000;1,5\n", Content(zip.Entries[2]));
         }
       }
       finally
@@ -176,7 +179,7 @@ namespace IXSALIA.Journal.RGBW200SW.Tests
       var (completion, progress) = await RunFirmwareUpdate(firmware);
 
       Assert.Null(completion.Error);
-      Assert.Equal(100, progress.Last());
+      Assert.Equal(new[] { 0, 35, 78, 100 }, progress);
       Assert.Equal(new[] { "0003010203", "000405060708", "0001FF" }, device.ReceivedFrames.Select(Convert.ToHexString));
       Assert.Equal(device.FirmwareVersion, await rgbw200.ReadFirmwareVersionAsync());
     }

@@ -188,11 +188,11 @@ namespace IXSALIA.Journal.RGBW200SW.Communication
       _logger.Debug($"raw firmware version string received: {answer.ToHexString()}");
       var answerString = Encoding.UTF8.GetString(answer.ToArray());
       // Example: a reply of 11 prefix characters followed by the version yields just the version
-      // text; shorter replies are rejected.
+      // text; replies without a version are rejected.
       answerString = answerString.Trim(new[] { ' ' , '\n'  });
 
       // the answer needs to be longer than the 11 character prefix
-      if (answerString.Length < 11)
+      if (answerString.Length <= 11)
         throw new IOException("the firmware version could not be read");
 
       // return the raw version number (without the prefix)
@@ -276,7 +276,8 @@ namespace IXSALIA.Journal.RGBW200SW.Communication
       if (resultWithoutCommand.Contains("No Data"))
         return 0;
 
-      if (answer.Count() < 14 || answer.First() != 76)
+      // the answer needs the 14 character prefix, at least one digit and the closing character
+      if (answer.Count() < 16 || answer.First() != 76)
         throw new IOException("the amount of data tuples could not be gotten");
 
       // build new array with only the "number of entries" string and convert it to an int string

@@ -94,8 +94,13 @@ namespace IXSALIA.Journal.RGBW200SW.Communication.Data
 
                 if (!dataTuple.IsSensorError)
                 {
-                    // Sensor error rows contain only the timestamp cell.
                     result.AppendFormat("{0};{1};{2};{3};{4};{5}", FormatInt(dataTuple.R), FormatInt(dataTuple.G), FormatInt(dataTuple.B), FormatInt(dataTuple.W), FormatInt(dataTuple.ColorTemperature), FormatDouble(dataTuple.Illuminance));
+                }
+                else if (firstLine)
+                {
+                    // Sensor error rows contain only the timestamp cell; on the first row the value
+                    // cells stay empty, so the interval and averaging time keep their columns.
+                    result.Append(";;;;;");
                 }
 
                 if (firstLine)

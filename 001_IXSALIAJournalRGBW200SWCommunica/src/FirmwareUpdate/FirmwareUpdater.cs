@@ -89,8 +89,9 @@ namespace IXSALIA.Journal.RGBW200SW.Communication.FirmwareUpdate
                 while (i < firmware.Length)
                 {
                     // WaitBetweenFrames (100) doubles as the percentage scale. Progress is
-                    // measured after the previous frame: (offset + previous length) × 100 / total.
-                    int progress = ((i + done) * WaitBetweenFrames) / firmware.Length;
+                    // measured after the previous frame: its offset already counts the previous
+                    // frame's length, so it is offset × 100 / total.
+                    int progress = (i * WaitBetweenFrames) / firmware.Length;
 
                     // Each frame starts with a 2-byte big-endian payload length, and the 2 header
                     // bytes are counted too. For example, 0x01 0x00 gives 258 bytes.
