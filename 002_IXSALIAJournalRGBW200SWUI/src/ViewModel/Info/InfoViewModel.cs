@@ -12,9 +12,10 @@ namespace IXSALIA.Journal.RGBW200SW.UI.ViewModel.Info
         public readonly RGBW200 Device;
 
         /// <summary>
-        /// These placeholders are shown until the read commands overwrite them.
+        /// These placeholders are shown until the read commands overwrite them; the firmware
+        /// version keeps its dash when it cannot be read.
         /// </summary>
-        private string firmwareVersion = "1.0";
+        private string firmwareVersion = "-";
         private string softwareVersion = "2.0";
 
         /// <summary>

@@ -24,8 +24,8 @@ namespace IXSALIA.Journal.RGBW200SW.UI.ViewModel.ExportMeasuringData.Command
         public PerformMeasureDataExportCommand(ExportMeasuringDataViewModel viewModel)
         {
             this.viewModel = viewModel;
-            // This subscription marshals progress to the dispatcher; it stays attached for the
-            // device's lifetime, not just one export.
+            // This subscription marshals progress to the dispatcher; it is removed when the read
+            // ends.
             this.viewModel.Device.ReadDataSetProgressChanged += ReadDataSetsProgressChanged;
         }
 
@@ -38,11 +38,14 @@ namespace IXSALIA.Journal.RGBW200SW.UI.ViewModel.ExportMeasuringData.Command
         {
             viewModel.IsProgressBarIndeterminate = false;
             viewModel.Operation = Resources.ExportMeasureDataRead;
-            // Each run adds this handler again and never removes it, and it updates Progress on
+            // Each run adds this handler and removes it when the read ends; it updates Progress on
             // whatever thread raises the event.
             viewModel.Device.ReadDataSetProgressChanged += Device_ReadDataSetProgressChanged;
             viewModel.Device.ReadDataSetsAsync().ContinueWith(prevTask =>
             {
+                // The device outlives this export, so its handlers must not keep this command alive.
+                viewModel.Device.ReadDataSetProgressChanged -= Device_ReadDataSetProgressChanged;
+                viewModel.Device.ReadDataSetProgressChanged -= ReadDataSetsProgressChanged;
                 // The continuation runs on a thread-pool thread, so anything touching UI state
                 // must go through the dispatcher or a thread-agnostic call.
                 if (prevTask.IsFaulted == true)

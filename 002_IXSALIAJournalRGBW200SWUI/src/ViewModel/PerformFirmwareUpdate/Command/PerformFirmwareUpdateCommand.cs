@@ -42,9 +42,9 @@ namespace IXSALIA.Journal.RGBW200SW.UI.ViewModel.PerformFirmwareUpdate.Command
 
 		private void RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
-			// Success is judged by the updater's own error; e.Error only covers exceptions thrown
-			// inside DoWork.
-			if (firmwareUpdateWorker.ExceptionDuringExecution == null)
+			// Success needs both: no exception thrown inside DoWork (e.Error), such as a failed
+			// start of the updater, and no error of the updater itself.
+			if (e.Error == null && firmwareUpdateWorker.ExceptionDuringExecution == null)
 			{
 				viewModel.Device.ReadFirmwareVersionAsync()
 					.ContinueWith(prevTask =>
