@@ -71,8 +71,8 @@ namespace IXSALIA.Journal.RGBW200SW.Communication.FirmwareUpdate
             device.ReadRemaining();
 
             // The original timeouts are restored in the finally block, even if the update fails.
-            var oldSpeed = device.ReadTimeout;
-            var oldWrite = device.WriteTimeout;
+            var oldReadTimeout = device.ReadTimeout;
+            var oldWriteTimeout = device.WriteTimeout;
 
             try
             {
@@ -83,24 +83,23 @@ namespace IXSALIA.Journal.RGBW200SW.Communication.FirmwareUpdate
 
                 var firmware = ReadFirmwareFile();
 
-                var done = 0;
+                var frameLength = 0;
                 int i = 0;
 
                 while (i < firmware.Length)
                 {
-                    // WaitBetweenFrames (100) doubles as the percentage scale. Progress is
-                    // measured after the previous frame: its offset already counts the previous
-                    // frame's length, so it is offset × 100 / total.
-                    int progress = (i * WaitBetweenFrames) / firmware.Length;
+                    // Progress is measured after the previous frame: its offset already counts
+                    // the previous frame's length, so it is offset × 100 / total.
+                    int progress = (i * 100) / firmware.Length;
 
                     // Each frame starts with a 2-byte big-endian payload length, and the 2 header
                     // bytes are counted too. For example, 0x01 0x00 gives 258 bytes.
-                    done = firmware[i] * 256 + firmware[i + 1] + 2;
+                    frameLength = firmware[i] * 256 + firmware[i + 1] + 2;
 
-                    var frame = new byte[done];
+                    var frame = new byte[frameLength];
 
                     // A length running past the end of the image throws ArgumentException.
-                    Array.Copy(firmware, i, frame, 0, done);
+                    Array.Copy(firmware, i, frame, 0, frameLength);
 
                     device.SendFrame(frame);
                     Thread.Sleep(WaitBetweenFrames);
@@ -115,7 +114,7 @@ namespace IXSALIA.Journal.RGBW200SW.Communication.FirmwareUpdate
 
                     updater.ReportProgress(progress);
 
-                    i += done;
+                    i += frameLength;
                 }
 
                 Thread.Sleep(WaitForStartingBootloaderInMs);
@@ -124,12 +123,12 @@ namespace IXSALIA.Journal.RGBW200SW.Communication.FirmwareUpdate
             }
             finally
             {
-                device.ReadTimeout = oldSpeed;
-                device.WriteTimeout = oldWrite;
+                device.ReadTimeout = oldReadTimeout;
+                device.WriteTimeout = oldWriteTimeout;
             }
 
             // Reports 100 only after success; on an exception it is never reached.
-            updater.ReportProgress(WaitBetweenFrames);
+            updater.ReportProgress(100);
         }
 
         private byte[] ReadFirmwareFile()
@@ -141,19 +140,19 @@ namespace IXSALIA.Journal.RGBW200SW.Communication.FirmwareUpdate
                 throw new FileNotFoundException(FirmwareFile.FullName);
             }
 
-            string someString;
+            string firmwareText;
             using (var reader = new StreamReader(FirmwareFile.FullName))
             {
-                someString = reader.ReadToEnd();
+                firmwareText = reader.ReadToEnd();
             }
 
             // The file is read as pairs of hex digits; a trailing odd character is ignored. Any
             // whitespace or newline inside the text makes byte.Parse throw.
-            data = new byte[someString.Length / 2];
+            data = new byte[firmwareText.Length / 2];
 
-            for (var i = 0; i < someString.Length / 2; ++i)
+            for (var i = 0; i < firmwareText.Length / 2; ++i)
             {
-                data[i] = byte.Parse(someString.Substring(2 * i, 2), NumberStyles.AllowHexSpecifier);
+                data[i] = byte.Parse(firmwareText.Substring(2 * i, 2), NumberStyles.AllowHexSpecifier);
             }
 
             return data;
