@@ -181,7 +181,7 @@ namespace IXSALIA.Journal.RGBW200SW.Communication
       _serialPort.BaseStream.WriteBytes(bytes);
 
       // wait until the device has answered
-      Thread.Sleep(100);
+      Thread.Sleep(RGBW200ConnectionUtils.DefaultBreakBetweenWriteAndReadInMs);
 
       // read the answer and transform all bytes into a single string (without "\n")
       var answer = _serialPort.BaseStream.ReadAllBytes();
@@ -266,14 +266,14 @@ namespace IXSALIA.Journal.RGBW200SW.Communication
       _serialPort.BaseStream.WriteBytes(bytes);
 
       // wait until the device has answered
-      Thread.Sleep(100);
+      Thread.Sleep(RGBW200ConnectionUtils.DefaultBreakBetweenWriteAndReadInMs);
 
       // read the result of the operation and check for it
       var answer = _serialPort.BaseStream.ReadAllBytes();
-      var resultWithoutCommand = Encoding.UTF8.GetString(answer.ToArray());
+      var answerString = Encoding.UTF8.GetString(answer.ToArray());
       // The device may answer with a text saying there is no data instead of a count; that is
       // treated as zero records.
-      if (resultWithoutCommand.Contains("No Data"))
+      if (answerString.Contains("No Data"))
         return 0;
 
       // the answer needs the 14 character prefix, at least one digit and the closing character
@@ -281,9 +281,9 @@ namespace IXSALIA.Journal.RGBW200SW.Communication
         throw new IOException("the amount of data tuples could not be gotten");
 
       // build new array with only the "number of entries" string and convert it to an int string
-      var size1 = answer.Count() - 14 - 1;
-      var result = new byte[size1];
-      Array.Copy(answer.ToArray(), 14, result, 0, size1);
+      var lengthOfNumber = answer.Count() - 14 - 1;
+      var result = new byte[lengthOfNumber];
+      Array.Copy(answer.ToArray(), 14, result, 0, lengthOfNumber);
 
       return Int32.Parse(Encoding.UTF8.GetString(result));
     }
@@ -308,7 +308,7 @@ namespace IXSALIA.Journal.RGBW200SW.Communication
       _serialPort.BaseStream.WriteBytes(bytes);
 
       // wait until the device has answered
-      Thread.Sleep(100);
+      Thread.Sleep(RGBW200ConnectionUtils.DefaultBreakBetweenWriteAndReadInMs);
 
       // read the result of the operation and check for it
       var answer = _serialPort.BaseStream.ReadAllBytes();
@@ -340,7 +340,7 @@ namespace IXSALIA.Journal.RGBW200SW.Communication
       _serialPort.BaseStream.WriteBytes(bytes);
 
       // wait until the device has answered because we're using a stream to read it, which means that the transfer is not finished yet; maybe data is "lost" when the command is sent to early
-      Thread.Sleep(100);
+      Thread.Sleep(RGBW200ConnectionUtils.DefaultBreakBetweenWriteAndReadInMs);
 
       // perform read of measure data; happens in a non-blocking way
       var startingTimestamp = DateTime.Now;

@@ -68,8 +68,8 @@ namespace IXSALIA.Journal.RGBW200SW.Communication
     {
       // Formats the IDs as four-digit uppercase hex, the form used in device IDs, so the substring
       // tests below can match.
-      var v = String.Format(CultureInfo.InvariantCulture, "VID_{0:X4}", VID);
-      var p = String.Format(CultureInfo.InvariantCulture, "PID_{0:X4}", PID);
+      var vidText = String.Format(CultureInfo.InvariantCulture, "VID_{0:X4}", VID);
+      var pidText = String.Format(CultureInfo.InvariantCulture, "PID_{0:X4}", PID);
 
       // query all available com devices
       var comPorts = new List<string>();
@@ -78,11 +78,11 @@ namespace IXSALIA.Journal.RGBW200SW.Communication
         var deviceID = comPort.DeviceID;
         // Both the vendor and the product ID must appear; matching only the vendor ID would also
         // include the vendor's other devices.
-        if (!deviceID.Contains(v))
+        if (!deviceID.Contains(vidText))
           continue;
 
         // if the PID does not match, then its another device
-        if (!deviceID.Contains(p))
+        if (!deviceID.Contains(pidText))
           continue;
 
         // found the device
