@@ -42,7 +42,7 @@ namespace IXSALIA.Journal.RGBW200SW.Communication.Data
 
         private const string RGBW200DataEnd = "----- End -----";
 
-        private DataSetReader.NextLineExpectation nextLineExpectation;
+        private NextLineExpectation nextLineExpectation;
 
         /// <summary>
         /// The device sends a two-digit year; 24 becomes 2024.

@@ -23,10 +23,8 @@ namespace IXSALIA.Journal.RGBW200SW.UI.ViewModel.Main.Command
 
         public override void Execute(object parameter)
         {
-            // ShowQuestion returns a plain bool, so the nullable here only ever holds true or
-            // false.
-            bool? startBootloader = MessageBoxUtils.ShowQuestion(Resources.ShouldBootloaderBeStarted,
-                                                                 Resources.ShouldBootloaderBeStartedTitle);
+            bool startBootloader = MessageBoxUtils.ShowQuestion(Resources.ShouldBootloaderBeStarted,
+                                                                Resources.ShouldBootloaderBeStartedTitle);
 
             // A No answer ends the command here without contacting the device.
             if (startBootloader == false)
