@@ -21,11 +21,11 @@ namespace IXSALIA.Journal.RGBW200SW.UI.ViewModel.Main.Command
                                      {
                                          FirmwareUpdateFilePath = viewModel.FirmwareUpdateFilePath
                                      };
-            var infoWindow = new PerformFirmwareUpdateWindow(innerViewModel)
-                                 {
-                                     Owner = Application.Current.MainWindow
-                                 };
-            infoWindow.ShowDialog();
+            var firmwareUpdateWindow = new PerformFirmwareUpdateWindow(innerViewModel)
+                                           {
+                                               Owner = Application.Current.MainWindow
+                                           };
+            firmwareUpdateWindow.ShowDialog();
         }
     }
 }

@@ -32,11 +32,11 @@ namespace IXSALIA.Journal.RGBW200SW.UI.ViewModel.Main.Command
                                      {
                                          MeasureDataExportFilePath = viewModel.MeasureDataExportFilePath
                                      };
-            var infoWindow = new ExportMeasuringDataWindow(innerViewModel)
-                                 {
-                                     Owner = Application.Current.MainWindow
-                                 };
-            infoWindow.ShowDialog();
+            var exportWindow = new ExportMeasuringDataWindow(innerViewModel)
+                                   {
+                                       Owner = Application.Current.MainWindow
+                                   };
+            exportWindow.ShowDialog();
         }
     }
 }

@@ -15,17 +15,17 @@ namespace IXSALIA.Journal.RGBW200SW.UI.ViewModel.Main.Command
         public override void Execute(object parameter)
         {
             // Overwriting an existing ZIP file is allowed because existence is not checked.
-            var openFileDialog = new SaveFileDialog
+            var saveFileDialog = new SaveFileDialog
                                      {
                                          Filter = "ZIP-Datei (*.zip) |*.zip",
                                          CheckFileExists = false
                                      };
-            bool? result = openFileDialog.ShowDialog();
+            bool? result = saveFileDialog.ShowDialog();
 
             // Cancelling keeps the previously chosen export path.
             if (result == true)
             {
-                viewModel.MeasureDataExportFilePath = openFileDialog.FileName;
+                viewModel.MeasureDataExportFilePath = saveFileDialog.FileName;
             }
         }
     }
