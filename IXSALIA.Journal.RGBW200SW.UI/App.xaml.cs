@@ -46,8 +46,7 @@ namespace IXSALIA.Journal.RGBW200SW.UI
         private MainWindow GetMainWindow()
         {
             var viewModel = new MainViewModel();
-            var view = new MainWindow(viewModel);
-            return view;
+            return new MainWindow(viewModel);
         }
 
         protected override void OnExit(ExitEventArgs e)

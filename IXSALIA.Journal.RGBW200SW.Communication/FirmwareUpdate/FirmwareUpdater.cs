@@ -38,7 +38,7 @@ namespace IXSALIA.Journal.RGBW200SW.Communication.FirmwareUpdate
             {
                 WorkerReportsProgress = true
             };
-            updater.DoWork += new DoWorkEventHandler(Updater_DoWork);
+            updater.DoWork += Updater_DoWork;
         }
 
         private BackgroundWorker updater;
