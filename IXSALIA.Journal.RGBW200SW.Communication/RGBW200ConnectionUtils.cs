@@ -58,7 +58,7 @@ namespace IXSALIA.Journal.RGBW200SW.Communication
     #region General tuning parameters
 
     /// <summary>
-    /// Matches the 100 ms wait that most commands use between writing and reading.
+    /// The wait that most commands use between writing and reading.
     /// </summary>
     public const int DefaultBreakBetweenWriteAndReadInMs = 100;
 
